@@ -1,0 +1,7 @@
+namespace Quasatix.Xamatron.LocationTracking
+{
+    public static class Utilities
+    {
+        public static long ToUnixTimeMs(DateTime time) => new DateTimeOffset(time).ToUnixTimeMilliseconds();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Quasatix.Xamatron
+{
+    public abstract class XamatronApplication
+    {
+    }
+}

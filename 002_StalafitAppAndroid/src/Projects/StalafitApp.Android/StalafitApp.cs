@@ -1,0 +1,8 @@
+using Quasatix.Xamatron;
+
+namespace StalafitApp.Droid
+{
+    public class StalafitApp : XamatronApplication
+    {
+    }
+}
