@@ -13,7 +13,7 @@ var activity = Device.Launch<MainActivity>();
 Console.WriteLine($"Stalafit PRO runs with {activity.XamatronApplication}");
 
 Device.UserAllowsPermissions = Device.LocationEnabled = true;
-var position = activity.GetCurrentPosition(new XPositionOptions { Timeout = 10000 });
+var position = activity.GetCurrentPosition(new XPositionOptions());
 Device.Fix(fixes[0][0], fixes[0][1]);
 var current = await position;
 Console.WriteLine($"Position: {current.Latitude} {current.Longitude} at {current.Timestamp}");

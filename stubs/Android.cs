@@ -289,7 +289,6 @@ namespace Android.Support.V4.App
 {
     public static class ActivityCompat
     {
-        // The permission dialog, answered by the user.
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
             if (Device.UserAllowsPermissions)

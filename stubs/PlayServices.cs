@@ -42,7 +42,6 @@ namespace Android.Gms.Common.Apis
     {
         public int StatusCode;
 
-        // The "turn on location" dialog, answered by the user.
         public void StartResolutionForResult(Activity activity, int requestCode)
         {
             Device.LocationEnabled = Device.UserTurnsOnLocation;
@@ -92,8 +91,11 @@ namespace Android.Gms.Location
         public static readonly Api API = new();
         public static readonly LocationServices SettingsApi = new(), FusedLocationApi = new();
 
-        public Task<LocationSettingsResult> CheckLocationSettingsAsync(GoogleApiClient client, LocationSettingsRequest request) => Task.FromResult(
-            new LocationSettingsResult { Status = new Statuses { StatusCode = Device.LocationEnabled ? 0 : LocationSettingsStatusCodes.ResolutionRequired } });
+        public Task<LocationSettingsResult> CheckLocationSettingsAsync(GoogleApiClient client, LocationSettingsRequest request)
+        {
+            var code = Device.LocationEnabled ? LocationSettingsStatusCodes.Success : LocationSettingsStatusCodes.ResolutionRequired;
+            return Task.FromResult(new LocationSettingsResult { Status = new Statuses { StatusCode = code } });
+        }
 
         public Task RequestLocationUpdatesAsync(GoogleApiClient client, LocationRequest request, ILocationListener listener)
         {

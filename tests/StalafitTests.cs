@@ -15,9 +15,9 @@ public class StalafitTests
     {
         Device.GrantedPermissions.Clear();
         (Device.UserAllowsPermissions, Device.LocationEnabled, Device.UserTurnsOnLocation) = (allowsPermissions, false, turnsOnLocation);
-        var position = Device.Launch<MainActivity>().GetCurrentPosition(new XPositionOptions { Timeout = 5000 });
+        var position = Device.Launch<MainActivity>().GetCurrentPosition(new XPositionOptions());
         Device.Fix(60.17, 24.94);
-        return position;
+        return position.WaitAsync(TimeSpan.FromSeconds(5));
     }
 
     [Fact]
@@ -45,6 +45,8 @@ public class StalafitTests
         return activity;
     }
 
+    static Task<string> State(MainActivity activity) => activity.GetLocationTrackerStateAsJson().WaitAsync(TimeSpan.FromSeconds(5));
+
     [Fact]
     public async Task TrackedPointsReachTheServer()
     {
@@ -54,9 +56,9 @@ public class StalafitTests
         Device.Fix(60.18, 24.95);
         Assert.True(SpinWait.SpinUntil(() => server.Posts.Count == 1, 5000));
         Assert.Matches("\"TrackingSessionIdentifier\":\"S1\".*60.17.*60.18", server.Posts[0]);
-        Assert.Matches("\"PointCount\":2.*\"Latitude\":60.18", await activity.GetLocationTrackerStateAsJson());
+        Assert.Matches("\"PointCount\":2.*\"Latitude\":60.18", await State(activity));
         Device.GpsListeners[0].OnProviderDisabled(Android.Locations.LocationManager.GpsProvider);
-        Assert.Contains("\"GpsStatus\":\"ERROR\",\"GpsError\":\"Location provider disabled.\"", await activity.GetLocationTrackerStateAsJson());
+        Assert.Contains("\"GpsStatus\":\"ERROR\",\"GpsError\":\"Location provider disabled.\"", await State(activity));
         activity.StopLocationTracking();
         Assert.Empty(Device.GpsListeners);
         Assert.Empty(Device.Services);
