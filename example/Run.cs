@@ -1,6 +1,5 @@
 #:project ../002_StalafitAppAndroid/src/Projects/StalafitApp.Android/StalafitApp.Android.csproj
 #:property PublishAot=false
-// Android's part is played by the stand-in in stubs/; each input line is a GPS fix: latitude longitude.
 using Android;
 using Quasatix.Xamatron;
 using Quasatix.Xamatron.LocationTracking;

@@ -74,10 +74,7 @@ namespace Android.Content
 
         public void StopService(Intent service)
         {
-            if (Device.Services.Remove(service.Component, out var running))
-            {
-                running.OnDestroy();
-            }
+            if (Device.Services.Remove(service.Component, out var running)) running.OnDestroy();
         }
 
         public void BindService(Intent service, IServiceConnection connection, Bind flags) =>
@@ -88,11 +85,7 @@ namespace Android.Content
 
     public class Intent : Dictionary<string, object>
     {
-        public Intent(Context context, Type type)
-        {
-            Component = type;
-        }
-
+        public Intent(Context context, Type type) => Component = type;
         public Type Component { get; }
 
         public Intent PutExtra(string name, object value)
@@ -134,19 +127,13 @@ namespace Android.OS
         public int What;
         public Bundle Data = new();
         public Messenger ReplyTo;
-        public static Message Obtain(Handler handler, int what) => new Message { What = what };
+        public static Message Obtain(Handler handler, int what) => new() { What = what };
     }
 
     public class Handler
     {
         readonly Action<Message> handler;
-        public Handler() { }
-
-        public Handler(Action<Message> handler)
-        {
-            this.handler = handler;
-        }
-
+        public Handler(Action<Message> handler = null) => this.handler = handler;
         public virtual void HandleMessage(Message msg) => handler(msg);
     }
 
@@ -154,12 +141,7 @@ namespace Android.OS
     public class Messenger : Java.Lang.Object, IBinder
     {
         readonly Handler handler;
-
-        public Messenger(Handler handler)
-        {
-            this.handler = handler;
-        }
-
+        public Messenger(Handler handler) => this.handler = handler;
         public Messenger(IBinder binder) : this(((Messenger)binder).handler) { }
         public IBinder Binder => this;
         public void Send(Message message) => handler.HandleMessage(message);
@@ -202,10 +184,7 @@ namespace Android.Locations
 
         public void RemoveUpdates(ILocationListener listener)
         {
-            lock (Device.GpsListeners)
-            {
-                Device.GpsListeners.Remove(listener);
-            }
+            lock (Device.GpsListeners) Device.GpsListeners.Remove(listener);
         }
     }
 }
@@ -213,7 +192,7 @@ namespace Android.Locations
 namespace Android.App
 {
     public enum Result { Canceled, Ok }
-    public enum StartCommandResult { Sticky }
+    public enum StartCommandResult { RedeliverIntent }
     public enum StartCommandFlags { }
     public enum PendingIntentFlags { UpdateCurrent }
     public enum NotificationImportance { Default }
@@ -247,7 +226,7 @@ namespace Android.App
 
     public class PendingIntent
     {
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new();
     }
 
     public class NotificationChannel
@@ -271,7 +250,7 @@ namespace Android.App
             public Builder SetContentText(string text) => this;
             public Builder SetContentIntent(PendingIntent intent) => this;
             public Builder SetChannelId(string channelId) => this;
-            public Notification Build() => new Notification();
+            public Notification Build() => new();
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Android.Gms.Location
     public class LocationRequest
     {
         public const int PriorityHighAccuracy = 100, PriorityBalancedPowerAccuracy = 102;
-        public static LocationRequest Create() => new LocationRequest();
+        public static LocationRequest Create() => new();
         public LocationRequest SetPriority(int priority) => this;
         public LocationRequest SetInterval(long millis) => this;
         public LocationRequest SetFastestInterval(long millis) => this;
@@ -77,7 +77,7 @@ namespace Android.Gms.Location
         {
             public Builder AddLocationRequest(LocationRequest request) => this;
             public Builder SetAlwaysShow(bool show) => this;
-            public LocationSettingsRequest Build() => new LocationSettingsRequest();
+            public LocationSettingsRequest Build() => new();
         }
     }
 

@@ -11,11 +11,11 @@ public class StalafitTests
     public void LaunchCreatesStalafitApp() =>
         Assert.IsType<StalafitApp.Droid.StalafitApp>(Device.Launch<MainActivity>().XamatronApplication);
 
-    static Task<XPosition> Position(bool allowsPermissions, bool turnsOnLocation)
+    static Task<XPosition> Position(bool allowsPermissions, bool turnsOnLocation, MainActivity activity = null)
     {
         Device.GrantedPermissions.Clear();
         (Device.UserAllowsPermissions, Device.LocationEnabled, Device.UserTurnsOnLocation) = (allowsPermissions, false, turnsOnLocation);
-        var position = Device.Launch<MainActivity>().GetCurrentPosition(new XPositionOptions());
+        var position = (activity ?? Device.Launch<MainActivity>()).GetCurrentPosition(new XPositionOptions());
         Device.Fix(60.17, 24.94);
         return position.WaitAsync(TimeSpan.FromSeconds(5));
     }
@@ -31,8 +31,12 @@ public class StalafitTests
     [Theory]
     [InlineData(false, true, "PERMISSION_DENIED")]
     [InlineData(true, false, "NOT_ENABLED")]
-    public async Task RefusedDialogFails(bool allowsPermissions, bool turnsOnLocation, string code) =>
-        Assert.Equal(code, (await Assert.ThrowsAsync<XException>(() => Position(allowsPermissions, turnsOnLocation))).Code);
+    public async Task RefusedDialogFailsAndAsksAgain(bool allowsPermissions, bool turnsOnLocation, string code)
+    {
+        var activity = Device.Launch<MainActivity>();
+        Assert.Equal(code, (await Assert.ThrowsAsync<XException>(() => Position(allowsPermissions, turnsOnLocation, activity))).Code);
+        await Position(true, true, activity);
+    }
 
     static MainActivity Track(int port)
     {
@@ -50,6 +54,7 @@ public class StalafitTests
     [Fact]
     public async Task TrackedPointsReachTheServer()
     {
+        Assert.Null(await State(Device.Launch<MainActivity>()));
         using var server = new TrackingServer(5091);
         var activity = Track(5091);
         Assert.NotNull(Device.Notification);

@@ -69,7 +69,7 @@ namespace Quasatix.Xamatron.Droid.LocationTracker
 
             Log.Info(LogTag, "OnStartCommand finished");
 
-            return StartCommandResult.Sticky;
+            return StartCommandResult.RedeliverIntent;
         }
 
         void ShowNotification()

@@ -57,6 +57,7 @@ namespace Quasatix.Xamatron.Droid
             // check permissions
             if (Android.Support.V4.Content.ContextCompat.CheckSelfPermission(activity, Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted ||
                 Android.Support.V4.Content.ContextCompat.CheckSelfPermission(activity, Android.Manifest.Permission.AccessCoarseLocation) != Android.Content.PM.Permission.Granted) {
+                PermissionRequestSource = new TaskCompletionSource<bool>();
                 Android.Support.V4.App.ActivityCompat.RequestPermissions(activity, new string[] { Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.AccessCoarseLocation }, 2);
                 var granted = await PermissionRequestSource.Task;
                 if (!granted) {
@@ -76,6 +77,7 @@ namespace Quasatix.Xamatron.Droid
             var result = await LocationServices.SettingsApi.CheckLocationSettingsAsync(GoogleApiClient, builder.Build());
             var status = result.Status;
             if(status.StatusCode == LocationSettingsStatusCodes.ResolutionRequired) {
+                LocationSettingsResolutionSource = new TaskCompletionSource<Result>();
                 status.StartResolutionForResult(activity, 1);
                 var resultCode = await LocationSettingsResolutionSource.Task;
                 if (resultCode != Result.Ok) {

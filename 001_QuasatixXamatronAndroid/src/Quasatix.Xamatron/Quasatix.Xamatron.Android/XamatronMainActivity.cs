@@ -65,6 +65,10 @@ namespace Quasatix.Xamatron.Droid
 
         public Task<string> GetLocationTrackerStateAsJson()
         {
+            if (trackerMessenger == null)
+            {
+                return Task.FromResult<string>(null);
+            }
             var requestId = Guid.NewGuid().ToString();
             var source = new TaskCompletionSource<string>();
 
