@@ -34,16 +34,16 @@ namespace Quasatix.Xamatron.Droid.LocationTracker
                 case Constants.GET_LOCATIONTRACKER_STATE_REQUEST:
                     var json = Service?.GetStateAsJson(msg);
 
-                    Bundle bundle2 = new Bundle();
-                    bundle2.PutString("requestId", msg.Data.GetString("requestId"));
-                    bundle2.PutString("json_data", json);
+                    Bundle bundle = new Bundle();
+                    bundle.PutString("requestId", msg.Data.GetString("requestId"));
+                    bundle.PutString("json_data", json);
 
-                    Message message2 = Message.Obtain(null, Constants.GET_LOCATIONTRACKER_STATE_RESPONSE);
-                    message2.Data = bundle2;
+                    Message message = Message.Obtain(null, Constants.GET_LOCATIONTRACKER_STATE_RESPONSE);
+                    message.Data = bundle;
 
                     try
                     {
-                        msg.ReplyTo.Send(message2);
+                        msg.ReplyTo.Send(message);
                     }
                     catch (RemoteException exRemote)
                     {
