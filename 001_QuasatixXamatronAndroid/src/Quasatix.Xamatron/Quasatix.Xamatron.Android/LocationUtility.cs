@@ -109,10 +109,10 @@ namespace Quasatix.Xamatron.Droid
                 Latitude = loc.Latitude,
                 Longitude = loc.Longitude,
                 Accuracy = loc.Accuracy,
-                Altitude = loc.HasAltitude ? loc.Altitude : (double?)null,
+                Altitude = loc.HasAltitude ? loc.Altitude : null,
                 AltitudeAccuracy = loc.Accuracy,
-                Heading = loc.HasBearing ? loc.Bearing : (double?)null,
-                Speed = loc.HasSpeed ? loc.Speed : (double?)null
+                Heading = loc.HasBearing ? loc.Bearing : null,
+                Speed = loc.HasSpeed ? loc.Speed : null
             };
             lock (this) {
                 foreach (var el in awaiting) {
