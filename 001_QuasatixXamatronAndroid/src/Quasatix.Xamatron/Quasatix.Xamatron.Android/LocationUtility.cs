@@ -52,7 +52,7 @@ namespace Quasatix.Xamatron.Droid
         }
 
         public async Task<XPosition> GetCurrentPosition(XPositionOptions options) {
-            var GoogleApiClient = await GetGoogleApiClient();
+            var googleApiClient = await GetGoogleApiClient();
 
             // check permissions
             if (Android.Support.V4.Content.ContextCompat.CheckSelfPermission(activity, Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted ||
@@ -74,7 +74,7 @@ namespace Quasatix.Xamatron.Droid
             var builder = new LocationSettingsRequest.Builder()
                 .AddLocationRequest(request)
                 .SetAlwaysShow(false);
-            var result = await LocationServices.SettingsApi.CheckLocationSettingsAsync(GoogleApiClient, builder.Build());
+            var result = await LocationServices.SettingsApi.CheckLocationSettingsAsync(googleApiClient, builder.Build());
             var status = result.Status;
             if(status.StatusCode == LocationSettingsStatusCodes.ResolutionRequired) {
                 LocationSettingsResolutionSource = new TaskCompletionSource<Result>();
@@ -92,12 +92,12 @@ namespace Quasatix.Xamatron.Droid
 
             lock (this) {
                 this.awaiting.Add(source);
-                var cd = new CancellationTokenSource();
+                var timeout = new CancellationTokenSource();
                 if (options.Timeout > 0) {
-                    cd.CancelAfter(options.Timeout);
+                    timeout.CancelAfter(options.Timeout);
                 }
-                cd.Token.Register(() => source.TrySetCanceled());
-                LocationServices.FusedLocationApi.RequestLocationUpdatesAsync(GoogleApiClient, request, this);
+                timeout.Token.Register(() => source.TrySetCanceled());
+                LocationServices.FusedLocationApi.RequestLocationUpdatesAsync(googleApiClient, request, this);
             }
 
             return await source.Task;
