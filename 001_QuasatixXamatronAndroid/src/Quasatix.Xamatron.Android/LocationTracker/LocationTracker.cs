@@ -79,7 +79,7 @@ namespace Quasatix.Xamatron.Droid.LocationTracker
             resultIntent.PutExtra("FROM_NOTIFICATION", true);
             resultIntent.SetFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
 
-            PendingIntent p = PendingIntent.GetActivity(ApplicationContext, 0, resultIntent, PendingIntentFlags.UpdateCurrent);
+            PendingIntent pendingIntent = PendingIntent.GetActivity(ApplicationContext, 0, resultIntent, PendingIntentFlags.UpdateCurrent);
 
             if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
@@ -90,7 +90,7 @@ namespace Quasatix.Xamatron.Droid.LocationTracker
             Notification notification = new Notification.Builder(this)
                 .SetContentTitle("Fit Together harjoitus")
                 .SetContentText("Tallennetaan harjoitusta")
-                .SetContentIntent(p).SetChannelId(NOTIFICATION_CHANNELID).Build();
+                .SetContentIntent(pendingIntent).SetChannelId(NOTIFICATION_CHANNELID).Build();
 
             notification.Flags |= NotificationFlags.NoClear;
 
@@ -176,16 +176,12 @@ namespace Quasatix.Xamatron.Droid.LocationTracker
 
         public XLocationTrackerState GetState(Message msg)
         {
-            var state = SharedLocationManager.Instance.GetCurrentState();
-
-            return state;
+            return SharedLocationManager.Instance.GetCurrentState();
         }
 
         public string GetStateAsJson(Message msg)
         {
-            var json = SharedLocationManager.Instance.GetCurrentStateAsJson();
-
-            return json;
+            return SharedLocationManager.Instance.GetCurrentStateAsJson();
         }
 
         #endregion
